@@ -27,7 +27,7 @@ namespace StartupAdder
             }
 
             // Create / overwrite the existing startup.cmd
-            File.WriteAllText(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + "\\startup.cmd", string.Empty);
+            File.WriteAllText(Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "startup.cmd"), string.Empty);
 
             var myquery = string.Format("select Name, CommandLine from Win32_Process");
             var searcher = new ManagementObjectSearcher(myquery);
@@ -88,7 +88,7 @@ namespace StartupAdder
             lock (LockLogger)
             {
                 var localpath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
-                localpath += "\\startup.cmd";
+                localpath = Path.Combine(localpath, "startup.cmd");
                 var outmylog = new StreamWriter(localpath, true);
                 outmylog.WriteLine(lines);
                 outmylog.Close();

@@ -40,7 +40,12 @@ namespace StartupAdder.Tests
             using var mt5 = StartTerminal(terminals + "/MetaTrader 5", "terminal64.exe");
             try
             {
-                Assert.Contains("paths added: 2", Run("y").Output);
+                var run = Run("y");
+                Assert.Contains("paths added: 2", run.Output);
+                var lines = File.ReadAllLines(run.Folder + "/startup.cmd");
+                Assert.Contains("start /D \"" + terminals + "/MetaTrader 4/\" /MIN terminal.exe", lines);
+                Assert.Contains("start /D \"" + terminals + "/MetaTrader 5/\" /MIN terminal64.exe", lines);
+                Assert.Equal(new[] { "TIMEOUT 60", "exit" }, lines[^2..]);
             }
             finally
             {
